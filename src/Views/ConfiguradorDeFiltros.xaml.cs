@@ -1,0 +1,103 @@
+using GerenciadorQUAVOTO.Comum.Filtram;
+using GerenciadorQUAVOTO.Views.Modelos;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using GRULista = System.Collections.Generic.List<GerenciadorQUAVOTO.Comum.Filtram.GrupoDeEstacoes>;
+using FiltROLista = System.Collections.Generic.List<GerenciadorQUAVOTO.Comum.Filtram.GrupoDeEstacoes>;
+using GerenciadorQUAVOTO.ZalroNo;
+
+namespace GerenciadorQUAVOTO.Views
+{
+    /// <summary>
+    /// Interação lógica para ConfiguradorDeFiltros.xaml
+    /// </summary>
+    public partial class ConfiguradorDeFiltros : Window
+    {
+        /// <summary>
+        /// Starts true, so AlertaAceito asks for confirmation every time until something resets it.
+        /// </summary>
+        private bool houveModificacoes = true;
+
+        public ConfiguradorDeFiltros()
+        {
+            InitializeComponent();
+            CarregaConfiguracoes();
+        }
+
+        private void CarregaConfiguracoes()
+        {
+
+        }
+        /// <summary>
+        /// Returns true without asking when there are no pending changes; otherwise true only if
+        /// the user answers Yes.
+        /// </summary>
+        private bool AlertaAceito(string titulo = "")
+        {
+            if ((!houveModificacoes ||
+                        MessageBoxWrapper.Show(
+                            "ATENÇÃO!!!\n\n" +
+                            "Alterações em definições de Grupos de Estações ou Filtros de Versões, podem afetar as configurações " +
+                            "definidas aqui, pois implicam na propagação para as estações. Há modificações pendendes de confirmação que poderão ser perdidas."+
+                            "\n\nDeseja continuar mesmo assim?",
+                            titulo,
+                            MessageBoxButton.YesNo,
+                            MessageBoxImage.Warning,
+                            this
+                            ) == MessageBoxResult.Yes))
+            { return true; }
+            return false;
+        }
+        /// <summary>
+        /// After the groups dialog closes, the settings are reloaded, since edits there can change
+        /// what this window shows.
+        /// </summary>
+        private void btnGruposDeEstacoes_Click(object sender, RoutedEventArgs e)
+        {
+            if(AlertaAceito("Acessar Grupos de Estações"))
+            {
+                new GruposDeEstacoes().ShowDialog();
+                CarregaConfiguracoes();
+            }
+        }
+
+        private void btnAdicionar_Click(object sender, RoutedEventArgs e)
+        {
+
+        }
+
+        private void btnRemover_Click(object sender, RoutedEventArgs e)
+        {
+
+        }
+
+        /// <summary>
+        /// Same flow as for station groups: confirm, open the filters dialog, then reload.
+        /// </summary>
+        private void btnFiltros_Click(object sender, RoutedEventArgs e)
+        {
+            if (AlertaAceito("Acessar Filtros"))
+            {
+                new FiltrosDeVersoes().ShowDialog();
+                CarregaConfiguracoes();
+            }
+        }
+
+        private void btnAplicar_Click(object sender, RoutedEventArgs e)
+        {
+
+        }
+
+        private void btnOk_Click(object sender, RoutedEventArgs e)
+        {
+
+        }
+
+        private void btnCancela_Click(object sender, RoutedEventArgs e)
+        {
+
+        }
+    }
+}
