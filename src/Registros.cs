@@ -1,4 +1,5 @@
 using GerenciadorQUAVOTO.CasosDeUso;
+using GerenciadorQUAVOTO.Comum.Filtram;
 using GerenciadorQUAVOTO.Modelos;
 using Newtonsoft.Json;
 using System;
@@ -19,11 +20,11 @@ namespace GerenciadorQUAVOTO
     public static class Registros
     {
         private static readonly string DIR_TRABALHO = Environment.GetEnvironmentVariable("PROGRAMDATA") + "\\QUAVOTO";
-        private static readonly string DIR_LOG = DIR_TRABALHO + "\\Log";
+        internal static readonly string DIR_LOG = DIR_TRABALHO + "\\Log";
         private static readonly string DIR_CATALOGO = DIR_TRABALHO + "\\Catalogo";
         public const string ARQUIVO_ESTACAO = "quavoto-estacao.yaml";
         public const string ARQUIVO_TAREFAS = "quavoto-roteiro.yaml";
-        private static readonly string ARQUIVO_LOG = DIR_LOG + "\\cliente-quavoto.log";
+        internal static readonly string ARQUIVO_LOG = DIR_LOG + "\\cliente-quavoto.log";
         private static readonly string ARQUIVO_CONFIGURACOES = DIR_TRABALHO + "\\cliente-quavoto-config.yaml";
         private static readonly string ARQUIVO_AUTENTICACAO = DIR_TRABALHO + "\\autenticacao.json";
         public static readonly string ARQUIVO_PACOTES_MU = DIR_TRABALHO + "\\cliente-quavoto-pacotes-mu.yaml";
@@ -38,7 +39,20 @@ namespace GerenciadorQUAVOTO
         public const int LIMITE_DE_VERSOES_DO_FTP = int.MaxValue;
         public static Estacao? estacaoSelecionada = null;
 
-        public static string ObterUrlApiIntranet() => System.Configuration.ConfigurationManager.AppSettings.Get("urlApiIntranet")!;
+        public static string UrlApiIntranetPublica => ConfigurationManager.AppSettings.Get("urlApiIntranet")!;
+        public static string UrlApiIntranetMock => ConfigurationManager.AppSettings.Get("urlApiIntranetMock")!;
+        private static string? _urlApiIntranet = null;
+
+        /// <summary>
+        /// The intranet API in use: the public one until SelecionarAPI sets another.
+        /// </summary>
+        public static string UrlApiIntranet
+        {
+            get => _urlApiIntranet ?? UrlApiIntranetPublica;
+            set => _urlApiIntranet = value;
+        }
+
+        public static string ObterUrlApiIntranet() => UrlApiIntranet;
 
         /// <summary>
         /// Reading this can load the session file from disk on first use, because it goes through
@@ -313,6 +327,22 @@ namespace GerenciadorQUAVOTO
         }
 
         public static string ArquivoRoteiro(string NomeDaEstacao) => $"{DirEstacao(NomeDaEstacao)}\\{ARQUIVO_TAREFAS}";
+
+        /// <summary>
+        /// Station groups and version filters; an empty set while the file does not exist.
+        /// </summary>
+        public static ConfiguracoesCliente CarregaConfiguracoes()
+        {
+            if (!File.Exists(ARQUIVO_CONFIGURACOES))
+                return new ConfiguracoesCliente();
+            return new DeserializerBuilder().Build().Deserialize<ConfiguracoesCliente>(File.ReadAllText(ARQUIVO_CONFIGURACOES)) ?? new ConfiguracoesCliente();
+        }
+
+        public static void SalvaConfiguracoes(ConfiguracoesCliente configuracoes)
+        {
+            InicializaDiretorioDeTrabalho();
+            File.WriteAllText(ARQUIVO_CONFIGURACOES, new SerializerBuilder().Build().Serialize(configuracoes));
+        }
 
         public static void CarregaPacotesMU()
         {

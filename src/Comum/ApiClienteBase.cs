@@ -1,3 +1,4 @@
+using GerenciadorQUAVOTO.Modelos;
 using System;
 using System.Net.Http;
 using System.Net.Http.Json;
@@ -54,6 +55,37 @@ namespace GerenciadorQUAVOTO.Comum
                     connectTask.GetAwaiter().GetResult(); // throws if exception
                     return true;
                 }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// GET of a station resource; null when the station does not answer.
+        /// </summary>
+        protected T? Consultar<T>(string caminho) where T : class
+        {
+            try
+            {
+                return HttpClient.GetFromJsonAsync<T>(BaseUrl + caminho).GetAwaiter().GetResult();
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// POST of a station command; true only when the station answers with sucesso.
+        /// </summary>
+        protected bool Enviar(string caminho, object? corpo = null)
+        {
+            try
+            {
+                var resposta = HttpClient.PostAsJsonAsync(BaseUrl + caminho, corpo).GetAwaiter().GetResult();
+                return resposta.Content.ReadFromJsonAsync<RespostaPadrao>().GetAwaiter().GetResult()?.sucesso ?? false;
             }
             catch (Exception)
             {

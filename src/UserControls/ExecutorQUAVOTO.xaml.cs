@@ -222,19 +222,16 @@ namespace GerenciadorQUAVOTO.UserControls
 
             pbProgressoTarefas.Maximum = roteiro.tarefas.Count;
 
-            try
-            {
-                btnCancelaRoteiro.IsEnabled = true;
-                Task.Run(parent);
-            }
-            finally
+            btnCancelaRoteiro.IsEnabled = true;
+            // Runs on the UI thread once the script's task has ended.
+            Task.Run(parent).ContinueWith(_ =>
             {
                 btnCancelaTarefa.IsEnabled = false;
                 btnCancelaRoteiro.IsEnabled = false;
 
                 if (Callback != null)
                     Callback();
-            }
+            }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         private StatusDeExecucao StartTarefa(TarefaConfigurada tarefa, ref string localizacaoRaiz, ref string subdiretorio)

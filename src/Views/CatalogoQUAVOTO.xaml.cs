@@ -292,9 +292,18 @@ namespace GerenciadorQUAVOTO.Views
             MessageBoxWrapper.Show("Arquivo salvo com sucesso.", "Salvar estações", MessageBoxButton.OK, MessageBoxImage.Information, this);
         }
 
+        /// <summary>
+        /// Empties the list after confirmation; as with Remover, the stored folders go at Salvar.
+        /// </summary>
         private void btnLimpar_Click(object sender, RoutedEventArgs e)
         {
-
+            if (Estacoes.Count > 0 && MessageBoxWrapper.Show("Confirma a exclusão de todas as estações?", "Limpar", MessageBoxButton.YesNo, MessageBoxImage.Warning, this) == MessageBoxResult.Yes)
+            {
+                EstacoesParaRemoverAoSalvar.AddRange(Estacoes);
+                Estacoes.Clear();
+                AtualizarGridEstacoes();
+                ExistemAlteracoesNaoSalvas = true;
+            }
         }
 
         /// <summary>

@@ -1,6 +1,8 @@
 using GerenciadorQUAVOTO.Comum.Filtram;
 using GerenciadorQUAVOTO.Views.Modelos;
+using GerenciadorQUAVOTO.CasosDeUso;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -19,6 +21,7 @@ namespace GerenciadorQUAVOTO.Views
         /// Starts true, so AlertaAceito asks for confirmation every time until something resets it.
         /// </summary>
         private bool houveModificacoes = true;
+        private ConfiguracoesCliente configuracoes;
 
         public ConfiguradorDeFiltros()
         {
@@ -28,7 +31,20 @@ namespace GerenciadorQUAVOTO.Views
 
         private void CarregaConfiguracoes()
         {
+            configuracoes = Registros.CarregaConfiguracoes();
+            lbGruposDeEstacoes.ItemsSource = configuracoes.grupos;
+            lbFiltrosConfigurados.ItemsSource = configuracoes.filtros;
+            lbFiltrosAtribuidos.ItemsSource = null;
+        }
 
+        private GrupoDeEstacoes? grupoSelecionado => lbGruposDeEstacoes.SelectedItem as GrupoDeEstacoes;
+
+        /// <summary>
+        /// The filters assigned to the selected group.
+        /// </summary>
+        private void lbGruposDeEstacoes_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            lbFiltrosAtribuidos.ItemsSource = grupoSelecionado?.filtros;
         }
         /// <summary>
         /// Returns true without asking when there are no pending changes; otherwise true only if
@@ -65,12 +81,21 @@ namespace GerenciadorQUAVOTO.Views
 
         private void btnAdicionar_Click(object sender, RoutedEventArgs e)
         {
-
+            if (grupoSelecionado == null) return;
+            foreach (FiltroDeVersoes filtro in lbFiltrosConfigurados.SelectedItems)
+                if (!grupoSelecionado.filtros.Contains(filtro.nome))
+                    grupoSelecionado.filtros.Add(filtro.nome);
+            houveModificacoes = true;
+            lbFiltrosAtribuidos.Items.Refresh();
         }
 
         private void btnRemover_Click(object sender, RoutedEventArgs e)
         {
-
+            if (grupoSelecionado == null) return;
+            foreach (string filtro in lbFiltrosAtribuidos.SelectedItems.Cast<string>().ToList())
+                grupoSelecionado.filtros.Remove(filtro);
+            houveModificacoes = true;
+            lbFiltrosAtribuidos.Items.Refresh();
         }
 
         /// <summary>
@@ -85,19 +110,27 @@ namespace GerenciadorQUAVOTO.Views
             }
         }
 
+        /// <summary>
+        /// Saves, then sends each catalogued station the filters of its groups.
+        /// </summary>
         private void btnAplicar_Click(object sender, RoutedEventArgs e)
         {
-
+            Registros.SalvaConfiguracoes(configuracoes);
+            List<string> falhas = PropagarFiltrosDeVersoes.Propagar(configuracoes, Registros.ObterEstacoes(true)!);
+            houveModificacoes = false;
+            if (falhas.Count > 0)
+                MessageBoxWrapper.Show("Os filtros não chegaram às estações: " + string.Join(", ", falhas) + ".", Title, MessageBoxButton.OK, MessageBoxImage.Warning, this);
         }
 
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
-
+            btnAplicar_Click(sender, e);
+            Close();
         }
 
         private void btnCancela_Click(object sender, RoutedEventArgs e)
         {
-
+            Close();
         }
     }
 }

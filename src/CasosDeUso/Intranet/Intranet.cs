@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using Flurl.Http;
 using YamlDotNet.Core.Tokens;
 
-using static GerenciadorQUAVOTO.Modelos.ConstantesJson;
 using GerenciadorQUAVOTO.API;
 
 using Microsoft.Win32;
@@ -129,6 +128,7 @@ public class ObterDadosUsuarioAtual
     public bool Obter()
     {
         var resultadoRequest = (url + "/api/usuarios/obterdadosusuarioatual")
+            .AllowHttpStatus(401)
             .WithHeader("Authorization", Registros.autenticacaoAtual.token).GetStringAsync().Result;
 
         // A null response body is mapped to null so the login check below returns false.
