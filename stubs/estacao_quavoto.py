@@ -1,9 +1,11 @@
 #!/usr/bin/env python3
 """Stand-in for the QUAVOTO station service of one workstation (http://<ip>:9986/quavoto).
 
-It keeps and changes its own state as ../shared/API.md says: the install tree read from a data file
-(a StatusDaEstacaoCompleto in JSON), the chosen root and subfolder, the running task, its log, the
-force flags and the version filters. Standard library only.
+It answers GET /quavoto/status, /execucao and /log, and POST /quavoto/localizacao, /subdiretorio,
+/versao, /desinstalar, /cancelar, /matar, /forcar_atualizacao_srvcusto, /forcar_atualizacao_enterprise
+and /filtros, keeping its own state: the install tree read from a data file (a
+StatusDaEstacaoCompleto in JSON), the chosen root and subfolder, the running task and its log.
+Standard library only.
 
     python3 stubs/estacao_quavoto.py 127.0.0.2 stubs/estacao_exemplo.json [--duracao 2] [--nome NOME]
 

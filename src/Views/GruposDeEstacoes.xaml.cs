@@ -38,7 +38,7 @@ namespace GerenciadorQUAVOTO.Views
 
         private void btnAdicionaGrupo_Click(object sender, RoutedEventArgs e)
         {
-            var novoGrupoEstacoes = InputBox.ObterValor("Novo Grupo de Estações","Nome:");
+            var novoGrupoEstacoes = InputBox.ObterValor("Novo Grupo de Estações","Nome");
             // Empty or repeated names are not added.
             if (novoGrupoEstacoes.Trim() != "" && !configuracoes.grupos.Any(g => g.nome == novoGrupoEstacoes.Trim()))
             {

@@ -95,10 +95,13 @@ namespace GerenciadorQUAVOTO.ZalroNo
         }
 
         /// <summary>
-        /// The station at the address, with the status it reports; null when none answers.
+        /// The station at the address, with the status it reports; null when the address is not
+        /// reachable (ping, with timeoutAtual and retentativasAtual) or no station answers.
         /// </summary>
         public static Estacao? ValidaEstacao(string ip)
         {
+            if (!ehAlcancavel(ip))
+                return null;
             using var cliente = new ObterStatusDaEstacao(ip);
             StatusDaEstacaoCompleto? status = cliente.Disponivel() ? cliente.Obter() : null;
             return status == null ? null : new Estacao { enderecoIP = ip, status = status };
