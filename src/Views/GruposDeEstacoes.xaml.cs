@@ -38,11 +38,11 @@ namespace GerenciadorQUAVOTO.Views
 
         private void btnAdicionaGrupo_Click(object sender, RoutedEventArgs e)
         {
-            var novoGrupoEstacoes = InputBox.ObterValor("Novo Grupo de Estações","Nome");
+            var novoGrupoEstacoes = InputBox.ObterValor("Novo Grupo de Estações","Nome").Trim();
             // Empty or repeated names are not added.
-            if (novoGrupoEstacoes.Trim() != "" && !configuracoes.grupos.Any(g => g.nome == novoGrupoEstacoes.Trim()))
+            if (novoGrupoEstacoes != "" && !configuracoes.grupos.Any(g => g.nome == novoGrupoEstacoes))
             {
-                configuracoes.grupos.Add(new GrupoDeEstacoes { nome = novoGrupoEstacoes.Trim() });
+                configuracoes.grupos.Add(new GrupoDeEstacoes { nome = novoGrupoEstacoes });
                 lbGruposDeEstacoes.Items.Refresh();
             }
         }
