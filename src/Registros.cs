@@ -113,13 +113,14 @@ namespace GerenciadorQUAVOTO
             }
             set
             {
-                // Only a real change sets the updated flag and rewrites the file. Assigning the
+                // Only a real change rewrites the file and then sets the updated flag. Assigning the
                 // same text is a no-op.
                 if (_versoesFTPCliente != value)
                 {
+                    InicializaDiretorioDeTrabalho();
+                    File.WriteAllText(ARQUIVO_VERSOES_FTP_CLIENTE, value);
                     _versoesFtpAtualizado = true;
                     _versoesFTPCliente = value;
-                    File.WriteAllText(ARQUIVO_VERSOES_FTP_CLIENTE, _versoesFTPCliente);
                 }
             }
         }
@@ -173,12 +174,14 @@ namespace GerenciadorQUAVOTO
         }
         public static string DirEstacao(Estacao estacao) => DirEstacao(estacao.status!.nome_da_estacao);
 
-        public static void SalvaEstacoes(List<Estacao> estacoes)
+        public static bool SalvaEstacoes(List<Estacao> estacoes)
         {
+            bool salvas = true;
             foreach (Estacao estacao in estacoes)
             {
-                SalvaEstacao(estacao);
+                salvas &= SalvaEstacao(estacao);
             }
+            return salvas;
         }
 
         public static List<Estacao> CarregaEstacoes()

@@ -26,9 +26,8 @@ namespace GerenciadorQUAVOTO.Comum
             if (string.IsNullOrWhiteSpace(enderecoIP) || !IsValidIpAddress(enderecoIP))
                 throw new ArgumentException("Endereço IP inválido", nameof(enderecoIP));
 
-            // The address goes straight into the URL; an IPv6 literal has no brackets, so new
-            // Uri(BaseUrl) in TestarConectividade would throw and the probe returns false.
-            BaseUrl = $"http://{enderecoIP}:{DefaultPort}/quavoto";
+            // UriBuilder puts an IPv6 literal in brackets, as a URL needs.
+            BaseUrl = new UriBuilder("http", enderecoIP, DefaultPort, "quavoto").Uri.AbsoluteUri;
             HttpClient = new HttpClient { Timeout = TimeSpan.FromMilliseconds(DefaultTimeoutMs) };
         }
 

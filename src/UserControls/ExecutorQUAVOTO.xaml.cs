@@ -197,8 +197,8 @@ namespace GerenciadorQUAVOTO.UserControls
                     }
 
                     // When the package is not in the list, TarefaLocal is null and the log line
-                    // shows only "QUAVOTO> ...".
-                    TarefaQUAVOTO TarefaLocal = ObterTarefaDeLista(tarefa.pacote);
+                    // shows only "QUAVOTO> ...". The list is read on the UI thread that owns it.
+                    TarefaQUAVOTO TarefaLocal = lbTarefas.Dispatcher.Invoke(() => ObterTarefaDeLista(tarefa.pacote));
                     if (TarefaLocal != null)
                         lbTarefas.Dispatcher.BeginInvoke(AlternaDescritorDeTarefa, TarefaLocal);
 
@@ -220,8 +220,11 @@ namespace GerenciadorQUAVOTO.UserControls
                 lbLog.Dispatcher.BeginInvoke(RegistraLog, $"QUAVOTO> Roteiro finalizado {DateTime.Now.ToString("HH:mm:ss")}...");
             };
 
-            pbProgressoTarefas.Maximum = roteiro.tarefas.Count;
+            pbProgressoTarefas.Maximum = roteiro?.tarefas.Count ?? 0;
 
+            // A new list starts uncancelled, with forcing as the checkbox shows.
+            flagCancelaRoteiro = false;
+            flagForcar = cbForcar.IsChecked == true;
             btnCancelaRoteiro.IsEnabled = true;
             // Runs on the UI thread once the script's task has ended.
             Task.Run(parent).ContinueWith(_ =>
@@ -316,7 +319,7 @@ namespace GerenciadorQUAVOTO.UserControls
 
         private void cbForcar_Click(object sender, RoutedEventArgs e)
         {
-            flagForcar = true;
+            flagForcar = cbForcar.IsChecked == true;
         }
 
         public void Cancelar()

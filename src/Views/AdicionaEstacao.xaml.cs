@@ -81,9 +81,9 @@ public partial class AdicionaEstacao : Window
     private void btnSalva_Click(object sender, RoutedEventArgs e)
     {
 
-        // Saving without a prior validation first validates, and saves only if that validation
-        // produced a station.
-        if (estacao == null)
+        // Saving without a prior validation of the address now typed first validates, and saves
+        // only if that validation produced a station.
+        if (estacao == null || estacao.enderecoIP != edEnederecoIP.IpAddress)
         {
             validarEstacaoInformada(() =>
             {
@@ -105,8 +105,12 @@ public partial class AdicionaEstacao : Window
 
     private void salvar()
     {
-        // The callback's bool result is ignored, and success is reported regardless.
-        adicionarEstacaoCallback?.Invoke(estacao!);
+        // A station the callback refuses (already in the list) is reported and the window stays.
+        if (adicionarEstacaoCallback?.Invoke(estacao!) == false)
+        {
+            MessageBoxWrapper.Show("Não foi possível incluir a estação.", "Adicionar estação", MessageBoxButton.OK, MessageBoxImage.Error);
+            return;
+        }
         if (MessageBoxWrapper.Show("Estação incluída com sucesso. Adicionar outra?", "Adicionar estação", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
         {
             edEnederecoIP.Clear();

@@ -15,23 +15,22 @@ namespace GerenciadorQUAVOTO.Views
 
         private void btnAdicionar_Click(object sender, RoutedEventArgs e)
         {
-            // IPAddress.Parse throws on text it cannot read, so only parseable input reaches the
-            // IPv4 check below.
-            if (IPAddress.Parse(ipfEnderecoIP.IpAddress).AddressFamily != AddressFamily.InterNetwork)
+            // Text that is not an address fails TryParse and gets the same message as a non-IPv4 one.
+            if (!IPAddress.TryParse(ipfEnderecoIP.IpAddress, out IPAddress endereco) || endereco.AddressFamily != AddressFamily.InterNetwork)
             {
                 MessageBox.Show("Endereço de IP inválido!");
                 ipfEnderecoIP.Focus();
                 return;
             }
 
-            if (IPAddress.Parse(ipfMascaraSubrede.IpAddress).AddressFamily != AddressFamily.InterNetwork)
+            if (!IPAddress.TryParse(ipfMascaraSubrede.IpAddress, out IPAddress mascara) || mascara.AddressFamily != AddressFamily.InterNetwork)
             {
                 MessageBox.Show("Máscara de rede inválida!");
                 ipfMascaraSubrede.Focus();
                 return;
             }
 
-            if (IPAddress.Parse(ipfRoteadorSubrede.IpAddress).AddressFamily != AddressFamily.InterNetwork)
+            if (!IPAddress.TryParse(ipfRoteadorSubrede.IpAddress, out IPAddress roteador) || roteador.AddressFamily != AddressFamily.InterNetwork)
             {
                 MessageBox.Show("Endereço de gateway inválido!");
                 ipfRoteadorSubrede.Focus();

@@ -225,7 +225,8 @@ namespace GerenciadorQUAVOTO.Views
         }
         private void btnFechar_Click(object sender, RoutedEventArgs e)
         {
-            if (ExistemAlteracoesNaoSalvas)
+            // Only closing asks about unsaved changes; a cancel during a scan goes straight through.
+            if (ExistemAlteracoesNaoSalvas && btnLocalizar.IsEnabled)
             {
                 var resul = MessageBox.Show("Existem alterações não salvas. Deseja realmente sair?", "Sair", MessageBoxButton.YesNo, MessageBoxImage.Warning);
                 if (resul == MessageBoxResult.No)
@@ -257,13 +258,12 @@ namespace GerenciadorQUAVOTO.Views
             if (dgEstacoes.SelectedItem != null && ((dgEstacoes.SelectedItem as EstacaoDataGridItem).EnderecoIP).Pipe(ObtenhaEstacao) != null)
             {
                 StatusDaEstacaoCompleto status = ObtenhaEstacao((dgEstacoes.SelectedItem as EstacaoDataGridItem).EnderecoIP);
-                int idx = dgEstacoes.SelectedIndex;
-                // The grid is rebuilt from Estacoes in the same order, so the selected row index
-                // also indexes Estacoes.
-                Estacao estacao = Estacoes[idx];
+                // Found by the selected row's address, since a sorted grid's row index does not
+                // index Estacoes.
+                Estacao estacao = Estacoes.First(estacao_ => estacao_.enderecoIP == (dgEstacoes.SelectedItem as EstacaoDataGridItem).EnderecoIP);
                 if (dgEstacoes.SelectedIndex >= 0 && MessageBoxWrapper.Show("Confirma a exclusão de " + status.nome_da_estacao + "?", "Excluir", MessageBoxButton.YesNo, MessageBoxImage.Warning, this) == MessageBoxResult.Yes)
                 {
-                    Estacoes.RemoveAt(idx);
+                    Estacoes.Remove(estacao);
                     AtualizarGridEstacoes();
                     // Removal from storage is deferred until Salvar, so closing without saving
                     // keeps the stored entry.
@@ -281,8 +281,12 @@ namespace GerenciadorQUAVOTO.Views
         private void btnSalvar_Click(object sender, RoutedEventArgs e)
         {
             // Writes the current list first, then deletes the stations removed since the last
-            // save.
-            Registros.SalvaEstacoes(new List<Estacao>(Estacoes));
+            // save; when a station cannot be written, nothing is deleted and the changes stay unsaved.
+            if (!Registros.SalvaEstacoes(new List<Estacao>(Estacoes)))
+            {
+                MessageBoxWrapper.Show("Não foi possível salvar todas as estações.", "Salvar estações", MessageBoxButton.OK, MessageBoxImage.Error, this);
+                return;
+            }
             foreach (var item in EstacoesParaRemoverAoSalvar)
             {
                 Registros.ExcluiEstacao(item);

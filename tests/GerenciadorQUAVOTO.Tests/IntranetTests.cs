@@ -90,6 +90,10 @@ namespace GerenciadorQUAVOTO.Tests
             Registros.versoesFTPCliente = versoes;
             Assert.False(File.Exists(arquivo));
             Registros.autenticacaoAtual = null;
+
+            Directory.Delete(Path.GetDirectoryName(arquivo)!, true);
+            Registros.versoesFTPCliente = "srvcusto 2.2.0";
+            Assert.Equal("srvcusto 2.2.0", File.ReadAllText(arquivo));
         }
 
         [Fact]
