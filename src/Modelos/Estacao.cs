@@ -55,7 +55,7 @@ namespace GerenciadorQUAVOTO.Modelos
             return locais;
         }
 
-        public List<string> ObterLocalizacaoSudiretorios()
+        public List<string> ObterLocalizacaoSubdiretorios()
         {
             // The leading empty entry lets the root itself be chosen with no subfolder. The list
             // is never empty, even when no root matches.
@@ -100,7 +100,7 @@ namespace GerenciadorQUAVOTO.Modelos
             return null;
         }
 
-        private void IncializaTarefas()
+        private void InicializaTarefas()
         {
             if (tarefas == null)
                 tarefas = new();
@@ -113,7 +113,7 @@ namespace GerenciadorQUAVOTO.Modelos
             {
                 TarefaQUAVOTO tarefa = new(ObterNome(), RaizSelecionada, SubdiretorioSelecionado, pacote, ObterVersaoDoPacote(pacote));
 
-                // Relies on IncializaTarefas having run first, which Tarefa does before calling
+                // Relies on InicializaTarefas having run first, which Tarefa does before calling
                 // here.
                 tarefas!.Add(tarefa);
                 return tarefa;
@@ -123,7 +123,7 @@ namespace GerenciadorQUAVOTO.Modelos
 
         public TarefaQUAVOTO? Tarefa(string pacote)
         {
-            IncializaTarefas();
+            InicializaTarefas();
             // Tasks are keyed by package, station name, root and subfolder, so the same package in
             // another folder gets its own task. Repeated calls return the existing task instead of
             // adding a duplicate.

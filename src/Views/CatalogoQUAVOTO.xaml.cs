@@ -40,7 +40,7 @@ namespace GerenciadorQUAVOTO.Views
             // panel's measured height while a scan runs.
             rdProgressPanel.Height = new GridLength(0);
             NetworkBrowser.Init();
-            RegistroDeIP ripPreferencial = NetworkBrowser.IPPrerencial();
+            RegistroDeIP ripPreferencial = NetworkBrowser.IPPreferencial();
             int cidr = IpHelpers.MaskToCidr(ripPreferencial.mascara.ToString());
             edTimeout.Text = NetworkBrowser.timeoutAtual.ToString();
             edRetentativas.Text = NetworkBrowser.retentativasAtual.ToString();

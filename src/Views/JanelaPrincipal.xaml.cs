@@ -52,7 +52,7 @@ namespace GerenciadorQUAVOTO.Views
                 return;
             }
             estacao.RaizSelecionada = (string)cbRaiz.SelectedItem;
-            cbSubdiretorio.ItemsSource = estacao.ObterLocalizacaoSudiretorios();
+            cbSubdiretorio.ItemsSource = estacao.ObterLocalizacaoSubdiretorios();
             cbSubdiretorio.SelectedIndex = 0;
         }
 

@@ -47,7 +47,7 @@ namespace GerenciadorQUAVOTO.ZalroNo
         /// IPv4 address and mask of the first active interface with a gateway; without one, of
         /// the first active interface.
         /// </summary>
-        public static RegistroDeIP IPPrerencial()
+        public static RegistroDeIP IPPreferencial()
         {
             var interfaces = NetworkInterface.GetAllNetworkInterfaces()
                 .Where(i => i.OperationalStatus == OperationalStatus.Up)

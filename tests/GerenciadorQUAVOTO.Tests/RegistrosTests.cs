@@ -20,7 +20,7 @@ namespace GerenciadorQUAVOTO.Tests
             Assert.Equal(new DateTime(2026, 11, 30, 18, 0, 0), carregada.status.data_ultima_operacao);
             Assert.Equal(new[] { "C:\\Sistemas" }, carregada.ObterLocalizacoesRaiz());
             carregada.RaizSelecionada = "C:\\Sistemas";
-            Assert.Equal(new[] { "", "Loja", "Retaguarda" }, carregada.ObterLocalizacaoSudiretorios());
+            Assert.Equal(new[] { "", "Loja", "Retaguarda" }, carregada.ObterLocalizacaoSubdiretorios());
 
             Assert.True(Registros.ExcluiEstacao(carregada));
             Assert.False(Directory.Exists(Registros.DirEstacao("REG01")));

@@ -57,7 +57,7 @@ namespace GerenciadorQUAVOTO.Tests
                 Route.RemoverSubrede("198.51.100.0", "255.255.255.0");
             }
 
-            RegistroDeIP preferencial = NetworkBrowser.IPPrerencial();
+            RegistroDeIP preferencial = NetworkBrowser.IPPreferencial();
             Assert.Equal(AddressFamily.InterNetwork, preferencial.ip.AddressFamily);
             Assert.InRange(IpHelpers.MaskToCidr(preferencial.mascara.ToString()), 1, 32);
         }
