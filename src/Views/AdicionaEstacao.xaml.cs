@@ -34,7 +34,7 @@ public partial class AdicionaEstacao : Window
         pbWait.Visibility = Visibility.Visible;
         // The IP is read on the UI thread because the control cannot be accessed from the worker
         // task.
-        string ip = edEnederecoIP.IpAddress;
+        string ip = edEnderecoIP.IpAddress;
 
         Task.Run(() =>
         {
@@ -83,7 +83,7 @@ public partial class AdicionaEstacao : Window
 
         // Saving without a prior validation of the address now typed first validates, and saves
         // only if that validation produced a station.
-        if (estacao == null || estacao.enderecoIP != edEnederecoIP.IpAddress)
+        if (estacao == null || estacao.enderecoIP != edEnderecoIP.IpAddress)
         {
             validarEstacaoInformada(() =>
             {
@@ -113,11 +113,11 @@ public partial class AdicionaEstacao : Window
         }
         if (MessageBoxWrapper.Show("Estação incluída com sucesso. Adicionar outra?", "Adicionar estação", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
         {
-            edEnederecoIP.Clear();
+            edEnderecoIP.Clear();
             edNomeEstacao.Text = "";
             // Resetting the station forces a new validation before the next address can be saved.
             estacao = null;
-            edEnederecoIP.Focus();
+            edEnderecoIP.Focus();
         }
         else
         {

@@ -20,7 +20,7 @@ namespace GerenciadorQUAVOTO.Views
         /// Set from the Close/Cancel button while a scan runs; the scan loop checks it before each
         /// route and each host, and the continuation resets it so the next scan starts clean.
         /// </summary>
-        private bool interroperProcessamento = false;
+        private bool interromperProcessamento = false;
         public ObservableCollection<EstacaoDataGridItem> EstacoesGrid { get; set; }
         public List<Estacao> Estacoes { get; set; }
         public ObservableCollection<RegistroDeRota> Rotas { get; set; }
@@ -150,7 +150,7 @@ namespace GerenciadorQUAVOTO.Views
 
                 foreach (var item in this.Rotas)
                 {
-                    if (interroperProcessamento)
+                    if (interromperProcessamento)
                     {
                         return;
                     }
@@ -162,22 +162,22 @@ namespace GerenciadorQUAVOTO.Views
                         _RequestedIPS.Clear();
 
                         var seg = new IPSegment(item.destino.ToString(), item.mascara.ToString());
-                        uint contaEnderecolhido = 0;
+                        uint contaEnderecosVisitados = 0;
                         int cidr = IpHelpers.MaskToCidr(item.mascara.ToString());
                         pbAcaoProgresso.Dispatcher.BeginInvoke(AvancaPB, new object[] { 0u });
                         foreach (uint host in seg.Hosts())
                         {
-                            if (interroperProcessamento)
+                            if (interromperProcessamento)
                             {
                                 break;
                             }
                             string ipText = IpHelpers.ToIpString(host);
                             lbAcaoEmProcesso.Dispatcher.BeginInvoke(SetText, new[] { $"Procurando subrede {item.destino}/{cidr}, IP: {ipText}... {_numHostsEncontrados} Encontrada(s)" });
-                            contaEnderecolhido++;
+                            contaEnderecosVisitados++;
                             // Percent of hosts visited in this route, e.g. 127 of 254 hosts gives
                             // 50; the multiplication comes first so integer division does not
                             // round to zero.
-                            pbAcaoProgresso.Dispatcher.BeginInvoke(AvancaPB, (contaEnderecolhido * 100 / seg.NumberOfHosts));
+                            pbAcaoProgresso.Dispatcher.BeginInvoke(AvancaPB, (contaEnderecosVisitados * 100 / seg.NumberOfHosts));
                             if (BuscaEnderecoQUAVOTO(ipText))
                             {
                                 _numHostsEncontrados++;
@@ -197,7 +197,7 @@ namespace GerenciadorQUAVOTO.Views
             // finished or was cancelled.
             var task = System.Threading.Tasks.Task.Run(Buscar).ContinueWith(task =>
             {
-                interroperProcessamento = false;
+                interromperProcessamento = false;
                 AdicionaEstacoesEncontradas();
                 AtivarControles(true);
             }, CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.FromCurrentSynchronizationContext());
@@ -243,7 +243,7 @@ namespace GerenciadorQUAVOTO.Views
             }
             else
             {
-                interroperProcessamento = true;
+                interromperProcessamento = true;
             }
 
         }
@@ -314,7 +314,7 @@ namespace GerenciadorQUAVOTO.Views
         /// A non-numeric entry is reverted to the current value; a valid one takes effect at once
         /// for later scans.
         /// </summary>
-        private void edTimout_LostFocus(object sender, RoutedEventArgs e)
+        private void edTimeout_LostFocus(object sender, RoutedEventArgs e)
         {
             if (int.TryParse(edTimeout.Text, out int outValue))
             {
