@@ -6,8 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using GRULista = System.Collections.Generic.List<GerenciadorQUAVOTO.Comum.Filtram.GrupoDeEstacoes>;
-using FiltROLista = System.Collections.Generic.List<GerenciadorQUAVOTO.Comum.Filtram.GrupoDeEstacoes>;
 using GerenciadorQUAVOTO.ZalroNo;
 
 namespace GerenciadorQUAVOTO.Views
