@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows;
 using GerenciadorQUAVOTO.Modelos;
 
-namespace SeuNamespace
+namespace GerenciadorQUAVOTO.Views
 {
     public partial class SelecaoEstacoesWindow : Window
     {
