@@ -235,8 +235,7 @@ namespace GerenciadorQUAVOTO
                 {
                     YamlDotNet.Serialization.IDeserializer deserializer = new DeserializerBuilder().Build();
                     string yamlText = File.ReadAllText(arquivo);
-                    Estacao? estacao = deserializer.Deserialize<Estacao>(yamlText);
-                    return estacao;
+                    return deserializer.Deserialize<Estacao>(yamlText);
                 }
                 catch (Exception e)
                 {

@@ -40,7 +40,7 @@ namespace GerenciadorQUAVOTO.Modelos
         {
             // A null or empty Subdiretorio yields just Localizacao. For example, "D:\Apps" and "X"
             // give "D:\Apps\X".
-            string destino = Subdiretorio==null || Subdiretorio=="" ? Localizacao : Localizacao +"\\"+ Subdiretorio+"";
+            string destino = Subdiretorio==null || Subdiretorio=="" ? Localizacao : Localizacao +"\\"+ Subdiretorio;
             string descricaoTarefa = "Não configurada";
 
             // Actions not listed here, NENHUMA included, keep the text "Não configurada".

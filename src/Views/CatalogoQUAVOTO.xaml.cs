@@ -87,8 +87,7 @@ namespace GerenciadorQUAVOTO.Views
         {
             if (estacao == null)
             {
-                Log l = new Log("CatalogoQUAVOTO.AdicionaEstacaoCallback");
-                l.Warn("estacao esta null. impossivel adicionar");
+                new Log("CatalogoQUAVOTO.AdicionaEstacaoCallback").Warn("estacao esta null. impossivel adicionar");
                 return false;
             }
             if (Estacoes.Count > 0 && Estacoes.Where(e => e.enderecoIP == estacao.enderecoIP).Count() > 0)
@@ -107,9 +106,7 @@ namespace GerenciadorQUAVOTO.Views
         /// </summary>
         private void AtivarControles(bool ativar = true)
         {
-            double ph = spProgressPanel.ActualHeight;
-            var gh = ativar ? new GridLength(0) : new GridLength(ph);
-            rdProgressPanel.Height = gh;
+            rdProgressPanel.Height = ativar ? new GridLength(0) : new GridLength(spProgressPanel.ActualHeight);
             spProgressPanel.Visibility = ativar ? Visibility.Hidden : Visibility.Visible;
             btnLocalizar.IsEnabled = ativar;
             expOpcoes.IsEnabled = ativar;
@@ -195,7 +192,7 @@ namespace GerenciadorQUAVOTO.Views
             // The continuation runs on the UI context, so merging the found stations and
             // re-enabling controls happen on the UI thread after the worker ends, whether it
             // finished or was cancelled.
-            var task = System.Threading.Tasks.Task.Run(Buscar).ContinueWith(task =>
+            System.Threading.Tasks.Task.Run(Buscar).ContinueWith(task =>
             {
                 interromperProcessamento = false;
                 AdicionaEstacoesEncontradas();

@@ -14,9 +14,7 @@ namespace GerenciadorQUAVOTO.Views
             // the executable's folder.
             if (File.Exists("api_intranet.url"))
             {
-                string url_customizada = File.ReadAllText("api_intranet.url");
-
-                txtAPIOutra.Text = url_customizada;
+                txtAPIOutra.Text = File.ReadAllText("api_intranet.url");
             }
 
         }

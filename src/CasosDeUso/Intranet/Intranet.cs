@@ -71,22 +71,17 @@ public class AutenticarUsuario
 
                 // Extranet users take the client id from the response, converted from the dynamic
                 // JSON value to int.
-                var resultadoAutenticacao = new ResultadoAutenticacao()
+                return new ResultadoAutenticacao()
                 {
                     Token = jsonObject.token,
                     OidCliente = jsonObject.oidCliente,
                     UsuarioGalraro = false
                 };
-
-                return resultadoAutenticacao;
             };
 
-            var resultadoLogin = new Func<ResultadoAutenticacao?>(() =>
-            {
-                // The intranet login is tried first; the extranet login runs only when the
-                // intranet one answers 400, so an extranet user always costs two requests.
-                return loginIntranet() ?? loginExtranet();
-            })();
+            // The intranet login is tried first; the extranet login runs only when the
+            // intranet one answers 400, so an extranet user always costs two requests.
+            var resultadoLogin = loginIntranet() ?? loginExtranet();
 
             // A null login result becomes a failure; any exception, including non-400 HTTP errors,
             // is turned into a failed result by the catch.
